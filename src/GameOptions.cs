@@ -1,0 +1,7 @@
+using UnityEngine;
+
+
+public static class GameOptions
+{
+    public static GameplayType TypeOfGameplay = default(GameplayType);
+}
