@@ -21,8 +21,8 @@ public class MiniGame : MonoBehaviour {
 		// own.
 		TriggerItem.OnCollected += TriggerCollectedEvent;
 		
-		// Starts at -1, so the first collection reports a score of 0.
-		Score = -1;
+		// Starts at 0, so the first collection reports a score of 1.
+		Score = 0;
 		
 		m_triggerItem = Instantiate(TriggerItemPrefab) as GameObject;
 		NextLocation();
@@ -32,7 +32,7 @@ public class MiniGame : MonoBehaviour {
 	{
 		if(ScoringGame)
 		{
-			Score = -1;
+			Score = 0;
 		
 			if(OnScoreUpdated != null)
 			{
