@@ -24,9 +24,9 @@ public static class Scenes
 
     static void Intro()
     {
-        GameObject movie = Go("Movie");
-        movie.AddComponent<UITexture>().color = new Color(1, 1, 1, 0);
-        movie.GetComponent<UITexture>().mainTexture = new Texture("IntroMovie");
+        UITexture screen = Picture("Movie", null, "IntroMovie", 512, 384);
+        screen.color = new Color(1, 1, 1, 0);
+        GameObject movie = screen.gameObject;
         movie.AddComponent<MMT.MobileMovieTexture>();
         var intro = Go("IntroManager").AddComponent<VideoIntroManager>();
         intro.AlphaIn = Fade(movie, 0, 1, false);

@@ -105,12 +105,13 @@ namespace UnityEngine
         internal static void Contacts()
         {
             Collider[] all = Object.FindObjectsOfType<Collider>();
+            bool[] moving = all.Select(c => c.GetComponent<Rigidbody>() != null).ToArray();
             var now = new HashSet<(Collider, Collider)>();
             for (int i = 0; i < all.Length; i++)
                 for (int j = i + 1; j < all.Length; j++)
                 {
                     Collider a = all[i], b = all[j];
-                    if ((a.GetComponent<Rigidbody>() == null && b.GetComponent<Rigidbody>() == null) || !a.Overlaps(b)) continue;
+                    if (!(moving[i] || moving[j]) || !a.Overlaps(b)) continue;
                     now.Add((a, b));
                     if (ms_touching.Contains((a, b))) continue;
                     bool trigger = a.isTrigger || b.isTrigger;

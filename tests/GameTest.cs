@@ -60,6 +60,7 @@ public abstract class GameTest : IDisposable
     protected static T Get<T>(string name) => Find(name).GetComponent<T>();
     protected static string Text(string name) => Get<UILabel>(name).text;
     protected static bool Enabled(string button) => Get<UIButton>(button).enabled;
+    protected static float Alpha(string widget) => Get<UIWidget>(widget).color.a;
 
     /// <summary>The menu, on a later start unless firstStart.</summary>
     protected static void Menu(bool firstStart = false)

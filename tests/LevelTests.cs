@@ -6,7 +6,6 @@ public class LevelTests : GameTest
 {
     static readonly Vector3 k_start = new Vector3(0, 0.3f, -40), k_secondStart = new Vector3(-40, 0.3f, 0);
 
-    static float Alpha(string name) => Get<UIWidget>(name).color.a;
     static Joystick Stick(string name) => Get<Joystick>(name + "Control");
 
     static bool LooksAt(Transform camera, Vector3 point) =>

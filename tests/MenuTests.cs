@@ -5,7 +5,6 @@ using Xunit;
 public class MenuTests : GameTest
 {
     static CodeManager Codes => Object.FindObjectOfType<CodeManager>();
-    static float Alpha(string name) => Get<UIWidget>(name).color.a;
     static float Scale(string name) => Find(name).transform.localScale.y;
 
     [Fact]
