@@ -35,7 +35,7 @@ public class CrashTester : MonoBehaviour
 
     private void OnCollisionEnter(Collision collision)
     {
-        if( collider.gameObject.layer == m_triggerItemLayer)
+        if( collision.gameObject.layer == m_triggerItemLayer)
             return;
         
         

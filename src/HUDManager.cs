@@ -238,7 +238,7 @@ public class HUDManager : MonoBehaviour {
 			}
 			RudderControlUpdated();
 		
-			if(m_throttleJoystick.Normalized.x > 0.01f) {
+			if(m_throttleJoystick.Normalized.y > 0.01f) {
 				ThrottleTutorialConditionMet();
 			}
 			ThrottleControlUpdated();

@@ -24,13 +24,13 @@ public class Joystick : MonoBehaviour {
 	private Vector2 m_force;
 
 	/// <summary>
-	/// Filled once by the first joystick to run Start. Any joystick created later is not told about
-	/// latched fingers.
+	/// Filled by the first joystick to run Start, and again by any joystick it does not hold, such as
+	/// those of a scene loaded again.
 	/// </summary>
 	private static Joystick[] ms_joysticks = null;
 
 	private void Start() {
-		if(ms_joysticks == null) {
+		if(ms_joysticks == null || System.Array.IndexOf(ms_joysticks, this) < 0) {
 			ms_joysticks = FindObjectsOfType<Joystick>();
 		}
 		m_originalPosition = UICamera.WorldToScreenPoint(transform.position);

@@ -20,7 +20,12 @@ namespace UnityEngine
         public float distance;
     }
 
-    public class Collision { }
+    /// <summary>A contact between two solid colliders, as one side is told of it.</summary>
+    public class Collision
+    {
+        /// <summary>The other side's object.</summary>
+        public GameObject gameObject;
+    }
 
     /// <summary>Marks the object that moves: contacts are looked for only where one side has it.</summary>
     public class Rigidbody : Component { }
@@ -115,8 +120,8 @@ namespace UnityEngine
                     now.Add((a, b));
                     if (ms_touching.Contains((a, b))) continue;
                     bool trigger = a.isTrigger || b.isTrigger;
-                    Tell(a, trigger ? b : new Collision(), trigger);
-                    Tell(b, trigger ? a : new Collision(), trigger);
+                    Tell(a, trigger ? b : new Collision { gameObject = b.gameObject }, trigger);
+                    Tell(b, trigger ? a : new Collision { gameObject = a.gameObject }, trigger);
                 }
             ms_touching = now;
         }

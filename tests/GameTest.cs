@@ -28,8 +28,7 @@ public abstract class GameTest : IDisposable
         GameOptions.TypeOfGameplay = GameplayType.OpenFlight;
         LoadingManager.NextLevel = null;
         Aircraft.OnTakeOff = Aircraft.OnCrash = Aircraft.OnLanded = null;
-        foreach (var (type, field) in new[] { (typeof(CodeManager), "ms_code"), (typeof(Joystick), "ms_joysticks") })
-            type.GetField(field, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        typeof(CodeManager).GetField("ms_code", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         Scenes.Register(CouponUrl);
         Console.SetOut(m_output);
     }

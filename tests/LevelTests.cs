@@ -65,14 +65,18 @@ public class LevelTests : GameTest
     }
 
     [Fact]
-    public void AFingerThatTheOtherStickLatchesIsLetGo()
+    public void AFingerThatTheOtherStickLatchesIsLetGoEachTimeTheLevelLoads()
     {
-        Level(GameplayType.OpenFlight);
-        Play("click PlayButton", "touch 0 110 160", "wait 0.1", "touch 0 110 310", "wait 0.1");
-        Assert.Equal(1, Stick("Throttle").Normalized.y);
-        Play("touch 0 914 160", "wait 0.1", "touch 0 1064 160", "wait 0.1");
-        Assert.Equal(1, Stick("Rudder").Normalized.x);
-        Assert.Equal(new Vector2(0.5f, 0.5f), Stick("Throttle").Normalized);
+        for (int load = 0; load < 2; load++)
+        {
+            Level(GameplayType.OpenFlight);
+            Play("click PlayButton", "touch 0 110 160", "wait 0.1", "touch 0 110 310", "wait 0.1");
+            Assert.Equal(1, Stick("Throttle").Normalized.y);
+            Play("touch 0 914 160", "wait 0.1", "touch 0 1064 160", "wait 0.1");
+            Assert.Equal(1, Stick("Rudder").Normalized.x);
+            Assert.Equal(new Vector2(0.5f, 0.5f), Stick("Throttle").Normalized);
+            Play("lift 0");
+        }
     }
 
     [Fact]
