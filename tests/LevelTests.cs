@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs 10 to 17: the level, loaded as the menu loads it.</summary>
+/// <summary>The level, loaded as the menu loads it.</summary>
 public class LevelTests : GameTest
 {
     static readonly Vector3 k_start = new Vector3(0, 0.3f, -40), k_secondStart = new Vector3(-40, 0.3f, 0);

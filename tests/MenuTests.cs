@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs 1 to 9: the intro, the loading screen and the menu.</summary>
+/// <summary>The intro, the loading screen and the menu.</summary>
 public class MenuTests : GameTest
 {
     static CodeManager Codes => Object.FindObjectOfType<CodeManager>();
