@@ -65,7 +65,7 @@ public class GameplayManager : MonoBehaviour
         LandingMissionComplete = false;
         m_planeLayer = LayerMask.NameToLayer(k_planeLayer);
         m_triggerCastLayer = LayerMask.NameToLayer(k_triggerCastLayer);
-        Aircraft.OnTakeOff += TakeOffevent;
+        Aircraft.OnTakeOff += TakeOffEvent;
         Aircraft.OnCrash += CrashEvent;
         Aircraft.OnLanded += LandedEvent;
 
@@ -113,7 +113,7 @@ public class GameplayManager : MonoBehaviour
 
     private void OnDestroy()
     {
-        Aircraft.OnTakeOff -= TakeOffevent;
+        Aircraft.OnTakeOff -= TakeOffEvent;
         Aircraft.OnCrash -= CrashEvent;
         Aircraft.OnLanded -= LandedEvent;
     }
@@ -263,8 +263,8 @@ public class GameplayManager : MonoBehaviour
         transform.position = start.ViewerPoint;
     }
 
-    #region Game Plyay Analytics
-    private void TakeOffevent()
+    #region Game Play Analytics
+    private void TakeOffEvent()
     {
         m_takeOffTime = Time.time;
     }
@@ -273,13 +273,11 @@ public class GameplayManager : MonoBehaviour
     {
         if (m_takeOffTime.HasValue)
         {
-            float diff = Time.time - m_takeOffTime.Value;
+            int seconds = (int)(Time.time - m_takeOffTime.Value);
 
-            int milliseconds = (int)diff;
-
-            if (milliseconds > 1)
+            if (seconds > 1)
             {
-                Analytics.LogTiming(GameOptions.TypeOfGameplay.ToString(), milliseconds, "Crash", "Flight Time");
+                Analytics.LogTiming(GameOptions.TypeOfGameplay.ToString(), seconds, "Crash", "Flight Time");
                 m_takeOffTime = null;
             }
         }
@@ -291,13 +289,11 @@ public class GameplayManager : MonoBehaviour
     {
         if (m_takeOffTime.HasValue)
         {
-            float diff = Time.time - m_takeOffTime.Value;
+            int seconds = (int)(Time.time - m_takeOffTime.Value);
 
-            int milliseconds = (int)diff;
-
-            if (milliseconds > 1)
+            if (seconds > 1)
             {
-                Analytics.LogTiming(GameOptions.TypeOfGameplay.ToString(), milliseconds, "Landed", "Flight Time");
+                Analytics.LogTiming(GameOptions.TypeOfGameplay.ToString(), seconds, "Landed", "Flight Time");
 
                 m_takeOffTime = null;
             }
