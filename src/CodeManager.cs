@@ -73,17 +73,17 @@ public class CodeManager : MonoBehaviour {
     {
         Debug.Log("Loading Code");
 
-        WWW hs_get = new WWW(m_usePostCode ? PostCodeURL : PreCodeURL);
+        WWW codeRequest = new WWW(m_usePostCode ? PostCodeURL : PreCodeURL);
 
-        yield return hs_get;
+        yield return codeRequest;
 
-        if (hs_get.error != null)
+        if (codeRequest.error != null)
         {
-            Debug.Log("There was an error getting the code: " + hs_get.error);
+            Debug.Log("There was an error getting the code: " + codeRequest.error);
         }
         else
         {
-            string retrieved = hs_get.text;
+            string retrieved = codeRequest.text;
 
             if (string.IsNullOrEmpty(retrieved) || retrieved.LastIndexOf("Redeemed:") == -1 || retrieved.LastIndexOf("Redeemed:") + 9 > retrieved.Length)
             {
