@@ -525,10 +525,9 @@ public class HUDManager : MonoBehaviour {
 			CouponBackground.gameObject.SetActive(true);
 			CouponText.gameObject.SetActive(true);
 
-			string coupon = CouponText.text;
 			// This edits the label's own text. Once the placeholder is replaced, later codes find
 			// no "XXXXX" to substitute.
-			CouponText.text = coupon.Replace("XXXXX", code);
+			CouponText.text = CouponText.text.Replace("XXXXX", code);
 		}
 	}
 

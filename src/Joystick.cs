@@ -102,8 +102,7 @@ public class Joystick : MonoBehaviour {
 			for (int i = 0; i < count; i++)
 			{
 				Touch touch = Input.GetTouch(i);
-				var pos = touch.position;
-				Ray ray = UICamera.ScreenPointToRay(pos);
+				Ray ray = UICamera.ScreenPointToRay(touch.position);
 				bool hit = false;
 				RaycastHit hitInfo;
 				if(HitCollider.Raycast(ray, out hitInfo, 100))

@@ -325,8 +325,7 @@ public class MenuManager : MonoBehaviour {
 		
 		if(m_showingPopUp)
 		{
-			UILabel l = PopUp.GetComponentInChildren<UILabel>();
-			l.text = PopUpTextWithCode.Replace("XXXXX", code);
+			PopUp.GetComponentInChildren<UILabel>().text = PopUpTextWithCode.Replace("XXXXX", code);
 		}
 	}
 	
@@ -337,8 +336,7 @@ public class MenuManager : MonoBehaviour {
 		
 		// The "XXXXX" placeholder is replaced in the label's current text, so once filled, later
 		// codes leave it unchanged.
-		string s = CouponText.text;
-		CouponText.text = s.Replace("XXXXX",code);
+		CouponText.text = CouponText.text.Replace("XXXXX",code);
 	}
 	
 	public void HideCoupon()
