@@ -8,7 +8,7 @@ public class LoadingManager : MonoBehaviour {
 	
 	private float? m_timer = null;
 	
-	private AsyncOperation m_asynOp;
+	private AsyncOperation m_asyncOp;
 	
 	private string m_nextLevel;
 
@@ -19,14 +19,14 @@ public class LoadingManager : MonoBehaviour {
 		
 		m_nextLevel = NextLevel;
 		if(string.IsNullOrEmpty(m_nextLevel)) {
-			m_asynOp = Application.LoadLevelAsync("Menu");
+			m_asyncOp = Application.LoadLevelAsync("Menu");
 		} else {
-			m_asynOp = Application.LoadLevelAsync(m_nextLevel);
+			m_asyncOp = Application.LoadLevelAsync(m_nextLevel);
 		}
 		
 		// Unity holds the load at 0.9 progress while activation is off. The 0.8 check in Update
 		// therefore means the scene is loaded.
-		m_asynOp.allowSceneActivation = false;
+		m_asyncOp.allowSceneActivation = false;
 	}
 	
 	private void Update() {
@@ -34,9 +34,9 @@ public class LoadingManager : MonoBehaviour {
 			// Set on the first frame, so MinTime counts from when the loading screen runs.
 			m_timer = Time.time + MinTime;
 		}
-		if(m_asynOp.progress > 0.8f) {
+		if(m_asyncOp.progress > 0.8f) {
 			if(Input.anyKeyDown || Time.time > m_timer.Value) {
-				m_asynOp.allowSceneActivation = true;
+				m_asyncOp.allowSceneActivation = true;
 				// Pushes the deadline out of reach so activation is requested only once.
 				m_timer = float.MaxValue;
 			}

@@ -7,7 +7,7 @@ public class PlaneShadow : MonoBehaviour {
 	
 	Aircraft m_aircraft;
 	
-	int m_raycastLayerCast;
+	int m_wallsLayerMask;
 	
 	void Awake ()
 	{
@@ -17,7 +17,7 @@ public class PlaneShadow : MonoBehaviour {
 		// The starting position is kept as a fixed offset from the aircraft.
 		m_position = transform.position;
 		
-		m_raycastLayerCast = 1 << LayerMask.NameToLayer("Walls");
+		m_wallsLayerMask = 1 << LayerMask.NameToLayer("Walls");
 	}
 
 	void Update ()
@@ -30,7 +30,7 @@ public class PlaneShadow : MonoBehaviour {
 		
 		RaycastHit hit;
 		// Anything on the Walls layer anywhere below hides the projector; otherwise it is shown.
-		if(Physics.Raycast(transform.position, Vector3.down, out hit, float.MaxValue, m_raycastLayerCast))
+		if(Physics.Raycast(transform.position, Vector3.down, out hit, float.MaxValue, m_wallsLayerMask))
 		{
 			m_projector.enabled = false;
 		}

@@ -14,7 +14,7 @@ public class VideoIntroManager : MonoBehaviour {
 	
 	MMT.MobileMovieTexture m_movieTexture;
 	
-	AsyncOperation m_asynOp;
+	AsyncOperation m_asyncOp;
 	float? m_timer;
 	
 	void Awake()
@@ -25,8 +25,8 @@ public class VideoIntroManager : MonoBehaviour {
 	void Start()
 	{
 		// The menu loads in the background but is not activated until the fade-out finishes.
-		m_asynOp = Application.LoadLevelAsync("Menu");
-		m_asynOp.allowSceneActivation = false;
+		m_asyncOp = Application.LoadLevelAsync("Menu");
+		m_asyncOp.allowSceneActivation = false;
 		
 		StartCoroutine(FadeIn());
 	}
@@ -42,7 +42,7 @@ public class VideoIntroManager : MonoBehaviour {
 		
 		// While activation is held back, Unity stops progress at 0.9, so above 0.8 means the menu
 		// is ready.
-		if(m_asynOp.progress > 0.8f)
+		if(m_asyncOp.progress > 0.8f)
 		{
 			// A key skips only after MinTime (default 4 s); otherwise the movie ends at MovieTime
 			// (default 14 s).
@@ -66,7 +66,7 @@ public class VideoIntroManager : MonoBehaviour {
 	
 	public void TweenFinished()
 	{
-		m_asynOp.allowSceneActivation = true;
+		m_asyncOp.allowSceneActivation = true;
 	
 		// Moves the skip time out of reach so further key presses do not restart the fade.
 		m_timer = float.MaxValue;
